@@ -1,0 +1,12 @@
+namespace AutoShutdown
+{
+    public enum OperationType
+    {
+        Shutdown,
+        Hibernate,
+        Logoff,
+        Poweroff,
+        Restart,
+        Sleep
+    }
+}
