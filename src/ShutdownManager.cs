@@ -141,18 +141,20 @@ namespace AutoShutdown
         {
             try
             {
-                System.Diagnostics.Process sdProcess = new System.Diagnostics.Process();
+                using (System.Diagnostics.Process sdProcess = new System.Diagnostics.Process())
+                {
 
-                sdProcess.StartInfo.FileName = "shutdown";
-                sdProcess.StartInfo.Arguments = string.Format(args);
-                sdProcess.StartInfo.RedirectStandardOutput = true;
-                sdProcess.StartInfo.UseShellExecute = false;
-                sdProcess.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
-                sdProcess.StartInfo.CreateNoWindow = true;
-                // Any failure to start or wait on the process is swallowed, so the caller gets no
-                // error.
-                sdProcess.Start();
-                sdProcess.WaitForExit();
+                    sdProcess.StartInfo.FileName = "shutdown";
+                    sdProcess.StartInfo.Arguments = string.Format(args);
+                    sdProcess.StartInfo.RedirectStandardOutput = true;
+                    sdProcess.StartInfo.UseShellExecute = false;
+                    sdProcess.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+                    sdProcess.StartInfo.CreateNoWindow = true;
+                    // Any failure to start or wait on the process is swallowed, so the caller gets no
+                    // error.
+                    sdProcess.Start();
+                    sdProcess.WaitForExit();
+                }
             }
             catch (Exception)
             {
