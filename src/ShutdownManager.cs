@@ -55,7 +55,7 @@ namespace AutoShutdown
                     // whole seconds.
                     if (GetLastInputInfo(ref lastInPut))
                     {                        
-                        InactivityInSec = Win32_API.Win32.GetIdleTime() / 1000;                        
+                        InactivityInSec = Win32.GetIdleTime() / 1000;                        
                         // Example: IdleDurationInMinute 15 gives a limit of 900 seconds; zero
                         // fires on the first poll.
                         if (InactivityInSec >= IdleDurationInMinute * 60)
@@ -141,14 +141,14 @@ namespace AutoShutdown
         {
             try
             {
-                using (System.Diagnostics.Process sdProcess = new System.Diagnostics.Process())
+                using (Process sdProcess = new Process())
                 {
 
                     sdProcess.StartInfo.FileName = "shutdown";
                     sdProcess.StartInfo.Arguments = string.Format(args);
                     sdProcess.StartInfo.RedirectStandardOutput = true;
                     sdProcess.StartInfo.UseShellExecute = false;
-                    sdProcess.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+                    sdProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                     sdProcess.StartInfo.CreateNoWindow = true;
                     // Any failure to start or wait on the process is swallowed, so the caller gets no
                     // error.
