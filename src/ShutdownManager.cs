@@ -145,7 +145,7 @@ namespace AutoShutdown
                 {
 
                     sdProcess.StartInfo.FileName = "shutdown";
-                    sdProcess.StartInfo.Arguments = string.Format(args);
+                    sdProcess.StartInfo.Arguments = args;
                     sdProcess.StartInfo.RedirectStandardOutput = true;
                     sdProcess.StartInfo.UseShellExecute = false;
                     sdProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
